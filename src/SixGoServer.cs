@@ -1,0 +1,314 @@
+using System;
+using System.Collections;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using System.Diagnostics;
+using UnityEngine.UI;
+using System.Text;
+using Process = System.Diagnostics.Process;
+using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
+
+/// <summary>
+/// Referee for two external player programs: it launches white.exe and black.exe, hands each one
+/// the board plus the opponent's last move in turn, and ends the game when a reply is late or
+/// rejected.
+/// </summary>
+public class SixGoServer : MonoBehaviour
+{
+    public GameObject UIMANAGER;
+    private Process _whiteprocess;
+    private Process _blackprocess;
+
+    bool flag = false;
+    bool start=false;
+    private TcpListener tcpListener;
+    private Thread tcpListenerThread;
+    private TcpClient connectedTcpClient;
+
+    /// <summary>
+    /// Auto-reset handle: each Set releases one WaitOne in CommThread, so every turn change wakes
+    /// the comm thread once.
+    /// </summary>
+    private EventWaitHandle wh = new AutoResetEvent(false);
+    private bool rcv = false;
+    /// <summary>
+    /// Written by the coroutine and read by CommThread without locking. CommThread sets it back to
+    /// 0 once a reply has been read.
+    /// </summary>
+    private int turn = 0; //0 : 양쪽 다 안 함, 1: 화이트, 2: 블랙
+    private string rcvmsg = null;
+    /// <summary>
+    /// Sent after the board so the player sees the opponent's last move. This value is used until a
+    /// valid move has been accepted.
+    /// </summary>
+    private string prev_stone = "99999999";
+    void Start()
+    {
+        // Kills player processes left over from an earlier run so a fresh pair can be started.
+        Process[] processes = Process.GetProcesses();
+        foreach (Process p in processes)
+        {
+            if (p.ProcessName == "black" || p.ProcessName == "white")
+            {
+                p.Kill();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs one turn per pass and alternates white (pp=0) and black (pp=1). The loop continues only
+    /// while moves are accepted.
+    /// </summary>
+    IEnumerator TurnLoop()
+    {
+        bool black_init = false, white_init = false;
+        for (int pp=0; pp<2; ++pp) // 0: white 1: black
+        {
+            if (UIMANAGER.GetComponent<UIManager>().GameEnd)
+                break;
+            // Clears the previous turn's reply so the timeout check below cannot see a stale
+            // message.
+            flag = false;
+            rcv = false;
+            rcvmsg = null;
+            if (pp%2==0)
+            {
+                if (!white_init)
+                {
+                    ProcessStartInfo pStartInfo = new ProcessStartInfo();
+                    pStartInfo.CreateNoWindow = true;
+                    pStartInfo.UseShellExecute = false;
+                    _whiteprocess = new Process();
+                    // The player executable is looked up in the current working directory, not the
+                    // build folder.
+                    pStartInfo.FileName = System.Environment.CurrentDirectory + "\\\\white.exe";
+                    _whiteprocess.StartInfo = pStartInfo;
+                    _whiteprocess.Start();
+                    white_init = true;
+                }
+                turn = 1;
+                // Wakes CommThread only after turn is set, so it reads the right colour.
+                wh.Set();
+                UnityEngine.Debug.Log("White turn");
+            }
+            else
+            {
+                if (!black_init)
+                {
+                    ProcessStartInfo pStartInfo = new ProcessStartInfo();
+                    pStartInfo.CreateNoWindow = true;
+                    pStartInfo.UseShellExecute = false;
+                    _blackprocess = new Process();
+                    pStartInfo.FileName = System.Environment.CurrentDirectory + "\\\\black.exe";
+                    _blackprocess.StartInfo = pStartInfo;
+                    _blackprocess.Start();
+                    black_init = true;
+                }
+                turn = 2;
+                wh.Set();
+                UnityEngine.Debug.Log("Black turn");
+            }
+            // The player has about 5 real seconds, polled once per second, so a reply can take up
+            // to roughly one extra second to be noticed.
+            for (int k = 0; k < 5; ++k)
+            {
+                if (rcv)
+                    break;
+                yield return new WaitForSecondsRealtime(1);
+            }
+
+            // No reply in time: both players are stopped and the side to move loses.
+            if (rcvmsg == null)
+            {
+                try
+                {
+                    _whiteprocess.Kill();
+                }
+                catch
+                {
+
+                }
+
+                try
+                {
+                    _blackprocess.Kill();
+                }
+                catch
+                {
+
+                }
+                tcpListenerThread.Abort();
+                UIMANAGER.GetComponent<UIManager>().IsTimeOut = true;
+                // Checks whose move it was from the count of placed stones. For example, a count
+                // of 4 gives 4/2=2, which is even, so Black is declared the winner.
+                if (GoManager.Instance.PutStoneList.Count / 2 % 2 == 0)//내 차례에 응답이 없으면 상대 승리
+                    UIMANAGER.GetComponent<UIManager>().BlackWin = true;
+                else
+                    UIMANAGER.GetComponent<UIManager>().WhiteWin = true;
+                UIMANAGER.GetComponent<UIManager>()._FinCheck();
+                UIMANAGER.GetComponent<UIManager>().WinCheck();
+            }
+            else
+            {
+                GoManager.Instance.InPutIndex = rcvmsg;
+                UnityEngine.Debug.Log(rcvmsg.Length);
+                // The reply is handed to GoManager as the move input, and flag is set only when
+                // ErrorCheck accepts it.
+                if (!GoManager.Instance.ErrorCheck())
+                {
+                    flag = true;
+                }
+            // A rejected move ends the game the same way a timeout does, and the side to move
+            // loses.
+            if (!flag&&rcvmsg!=null)
+            {
+                    try
+                    {
+                        _whiteprocess.Kill();
+                    }
+                    catch
+                    {
+
+                    }
+
+                    try
+                    {
+                        _blackprocess.Kill();
+                    }
+                    catch
+                    {
+
+                    }
+                    tcpListenerThread.Abort();
+                    UIMANAGER.GetComponent<UIManager>().IsTimeOut = true;
+                    if (GoManager.Instance.PutStoneList.Count / 2 % 2 == 0)
+                        UIMANAGER.GetComponent<UIManager>().BlackWin = true;
+                    else
+                        UIMANAGER.GetComponent<UIManager>().WhiteWin = true;
+                    UIMANAGER.GetComponent<UIManager>()._FinCheck();
+                    UIMANAGER.GetComponent<UIManager>().WinCheck();
+
+                }
+                // Only an accepted move becomes the last move sent to the next player.
+                if (pp==0 && flag)
+                {
+                    prev_stone = string.Copy(rcvmsg);
+                }
+                if (pp==1 && flag)
+                {
+                    prev_stone = string.Copy(rcvmsg);
+                    // Setting pp to -1 makes the for-increment bring it back to 0, so white moves
+                    // again after black.
+                    pp = -1;
+                }
+            }
+        }
+    }
+
+    void FixedUpdate()
+    {
+        // Pressing O starts the game exactly once: it starts the comm thread, then the turn loop.
+        if (Input.GetKeyDown(KeyCode.O) && start == false)
+        {
+            UIMANAGER.GetComponent<UIManager>().StartMark.SetActive(false);
+            start = true;
+            tcpListenerThread = new Thread(new ThreadStart(CommThread));
+            tcpListenerThread.IsBackground = true;
+            tcpListenerThread.Start();
+            StartCoroutine(TurnLoop());
+            GoManager.Instance.ProcessStart = true;
+        }
+        if (GoManager.Instance.UIManager.GetComponent<UIManager>().BlackWin || GoManager.Instance.UIManager.GetComponent<UIManager>().WhiteWin)
+        {
+            if (Input.GetKeyDown(KeyCode.U))
+            {
+                // Pressing U after a result kills both players and reloads the scene for a new
+                // game.
+                Process[] processes = Process.GetProcesses();
+                foreach (Process p in processes)
+                {
+                    if (p.ProcessName == "black" || p.ProcessName == "white")
+                    {
+                        p.Kill();
+                    }
+                }
+                Application.LoadLevel("scene1");
+            }
+        }
+        if (GoManager.Instance.ProcessStart)
+        {
+        }
+    }
+    /// <summary>
+    /// Background thread that connects to white on port 8052 and black on port 8053, sends the
+    /// board and last move, and waits for the reply.
+    /// </summary>
+    void CommThread()
+    {
+        while(true)
+        {
+            // Blocks between turns. If turn is nonzero, the thread loops straight back without
+            // waiting.
+            if (turn == 0) wh.WaitOne();
+            if (turn == 1)
+            {
+                TcpClient client = new TcpClient("127.0.0.1", 8052);
+                string m = GoManager.Instance.MapInfo;
+                m += prev_stone;
+                UnityEngine.Debug.Log(m);
+                byte[] data = System.Text.Encoding.ASCII.GetBytes(m);
+
+                NetworkStream stream = client.GetStream();
+
+                stream.Write(data, 0, data.Length);
+
+                byte[] data1 = new byte[1024];
+                // One Read takes whatever arrives first, at most 1024 bytes. A reply split across
+                // packets is cut at that point.
+                int bytes = stream.Read(data1, 0, data1.Length);
+                byte[] inStream = new byte[bytes];
+                Array.Copy(data1, 0, inStream, 0, bytes);
+                String returndata = Encoding.ASCII.GetString(inStream);
+
+                rcvmsg = Encoding.ASCII.GetString(inStream);
+                UnityEngine.Debug.Log("client message received as: " + returndata);
+
+                // rcvmsg is set before rcv, so once the coroutine sees rcv it can read the
+                // message.
+                rcv = true;
+                turn = 0;
+                stream.Close();
+                client.Close();
+            }
+            else if (turn == 2)
+            {
+                UnityEngine.Debug.Log("hi");
+                TcpClient client = new TcpClient("127.0.0.1", 8053);
+                string m = GoManager.Instance.MapInfo;
+                m += prev_stone;
+                UnityEngine.Debug.Log(m);
+                byte[] data = System.Text.Encoding.ASCII.GetBytes(m);
+
+                NetworkStream stream = client.GetStream();
+
+                stream.Write(data, 0, data.Length);
+
+                byte[] data1 = new byte[1024];
+                int bytes = stream.Read(data1, 0, data1.Length);
+                byte[] inStream = new byte[bytes];
+                Array.Copy(data1, 0, inStream, 0, bytes);
+                String returndata = Encoding.ASCII.GetString(inStream);
+
+                rcvmsg = Encoding.ASCII.GetString(inStream);
+                UnityEngine.Debug.Log("client message received as: " + returndata);
+
+                rcv = true;
+                turn = 0;
+                stream.Close();
+                client.Close();
+            }
+        }
+    }
+
+}
