@@ -181,7 +181,6 @@ public class SixGoServer : MonoBehaviour
 
                     }
                     tcpListenerThread.Abort();
-                    UIMANAGER.GetComponent<UIManager>().IsTimeOut = true;
                     if (GoManager.Instance.PutStoneList.Count / 2 % 2 == 0)
                         UIMANAGER.GetComponent<UIManager>().BlackWin = true;
                     else
@@ -241,6 +240,25 @@ public class SixGoServer : MonoBehaviour
         }
     }
     /// <summary>
+    /// A player that was just started may not be listening yet, so the connect is tried again every
+    /// 100 ms until it accepts. TurnLoop's time limit still ends a player that never listens.
+    /// </summary>
+    TcpClient Connect(int port)
+    {
+        while (true)
+        {
+            try
+            {
+                return new TcpClient("127.0.0.1", port);
+            }
+            catch (SocketException)
+            {
+                Thread.Sleep(100);
+            }
+        }
+    }
+
+    /// <summary>
     /// Background thread that connects to white on port 8052 and black on port 8053, sends the
     /// board and last move, and waits for the reply.
     /// </summary>
@@ -253,7 +271,7 @@ public class SixGoServer : MonoBehaviour
             if (turn == 0) wh.WaitOne();
             if (turn == 1)
             {
-                TcpClient client = new TcpClient("127.0.0.1", 8052);
+                TcpClient client = Connect(8052);
                 string m = GoManager.Instance.MapInfo;
                 m += prev_stone;
                 UnityEngine.Debug.Log(m);
@@ -284,7 +302,7 @@ public class SixGoServer : MonoBehaviour
             else if (turn == 2)
             {
                 UnityEngine.Debug.Log("hi");
-                TcpClient client = new TcpClient("127.0.0.1", 8053);
+                TcpClient client = Connect(8053);
                 string m = GoManager.Instance.MapInfo;
                 m += prev_stone;
                 UnityEngine.Debug.Log(m);
