@@ -96,7 +96,7 @@ namespace UnityEngine
             set
             {
                 if (value != shown)
-                    Console.WriteLine(gameObject.name + ": " + (value == null ? "none" : value.name));
+                    Console.WriteLine(gameObject.name + ": " + value.name);
                 shown = value;
             }
         }
