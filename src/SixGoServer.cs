@@ -159,8 +159,8 @@ public class SixGoServer : MonoBehaviour
                 {
                     flag = true;
                 }
-            // A rejected move ends the game the same way a timeout does, and the side to move
-            // loses.
+            // A rejected move ends the game as a timeout does, showing the reason GoManager set,
+            // and the side to move loses.
             if (!flag&&rcvmsg!=null)
             {
                     try
