@@ -10,11 +10,6 @@ using Xunit;
 
 public class GameTests : IDisposable
 {
-    static UIManager UI
-    {
-        get { return GoManager.Instance.UIManager.GetComponent<UIManager>(); }
-    }
-
     /// <summary>
     /// Steps the engine in real time until done or the time is up.
     /// </summary>
@@ -45,16 +40,16 @@ public class GameTests : IDisposable
     {
         GoManagerTests.Load();
         Engine.Keys.Enqueue('o');
-        RunUntil(() => UI.GameEnd, 150);
-        Assert.True(UI.WhiteWin);
-        Assert.True(UI.IsSixMade);
+        RunUntil(() => GoManagerTests.UI.GameEnd, 150);
+        Assert.True(GoManagerTests.UI.WhiteWin);
+        Assert.True(GoManagerTests.UI.IsSixMade);
         Assert.Equal(102, GoManager.Instance.NumOfStones);
 
         GoManager finished = GoManager.Instance;
         Engine.Keys.Enqueue('u');
         RunUntil(() => GoManager.Instance != finished, 5);
         Assert.NotSame(finished, GoManager.Instance);
-        Assert.False(UI.GameEnd || UI.WhiteWin);
+        Assert.False(GoManagerTests.UI.GameEnd || GoManagerTests.UI.WhiteWin);
         Assert.Empty(GoManager.Instance.PutStoneList);
         RunUntil(NoPlayers, 5);
         Assert.True(NoPlayers());
@@ -76,7 +71,7 @@ public class GameTests : IDisposable
             RunUntil(() => (client = client ?? (listener.Pending() ? listener.AcceptTcpClient() : null)) != null, 5);
             if (reply != null)
                 client.GetStream().Write(Encoding.ASCII.GetBytes(reply), 0, reply.Length);
-            RunUntil(() => UI.GameEnd, 10);
+            RunUntil(() => GoManagerTests.UI.GameEnd, 10);
             return output;
         }
         finally
@@ -89,7 +84,7 @@ public class GameTests : IDisposable
     public void ALateReplyLosesOnTime()
     {
         StringWriter output = PlayWhite(null);
-        Assert.True(UI.BlackWin);
+        Assert.True(GoManagerTests.UI.BlackWin);
         Assert.Contains("FinCheck: TimeOut", output.ToString());
         RunUntil(NoPlayers, 5);
         Assert.True(NoPlayers());
@@ -99,8 +94,8 @@ public class GameTests : IDisposable
     public void ARejectedReplyLosesWithItsReason()
     {
         StringWriter output = PlayWhite("00000000");
-        Assert.True(UI.BlackWin);
-        Assert.False(UI.IsTimeOut);
+        Assert.True(GoManagerTests.UI.BlackWin);
+        Assert.False(GoManagerTests.UI.IsTimeOut);
         Assert.Contains("FinCheck: Dupl", output.ToString());
     }
 

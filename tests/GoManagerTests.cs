@@ -21,7 +21,7 @@ public class GoManagerTests
         return output;
     }
 
-    static UIManager UI
+    public static UIManager UI
     {
         get { return GoManager.Instance.UIManager.GetComponent<UIManager>(); }
     }
