@@ -205,7 +205,7 @@ public class SixGoServer : MonoBehaviour
         }
     }
 
-    void FixedUpdate()
+    void Update()
     {
         // Pressing O starts the game exactly once: it starts the comm thread, then the turn loop.
         if (Input.GetKeyDown(KeyCode.O) && start == false)
@@ -272,59 +272,77 @@ public class SixGoServer : MonoBehaviour
             if (turn == 1)
             {
                 TcpClient client = Connect(8052);
-                string m = GoManager.Instance.MapInfo;
-                m += prev_stone;
-                UnityEngine.Debug.Log(m);
-                byte[] data = System.Text.Encoding.ASCII.GetBytes(m);
+                // Closing the client closes its stream too, so the socket is released even when a
+                // write or read fails.
+                try
+                {
+                    string m = GoManager.Instance.MapInfo;
+                    m += prev_stone;
+                    UnityEngine.Debug.Log(m);
+                    byte[] data = System.Text.Encoding.ASCII.GetBytes(m);
 
-                NetworkStream stream = client.GetStream();
+                    NetworkStream stream = client.GetStream();
 
-                stream.Write(data, 0, data.Length);
+                    stream.Write(data, 0, data.Length);
 
-                byte[] data1 = new byte[1024];
-                // One Read takes whatever arrives first, at most 1024 bytes. A reply split across
-                // packets is cut at that point.
-                int bytes = stream.Read(data1, 0, data1.Length);
-                byte[] inStream = new byte[bytes];
-                Array.Copy(data1, 0, inStream, 0, bytes);
-                String returndata = Encoding.ASCII.GetString(inStream);
+                    byte[] data1 = new byte[1024];
+                    // Reads until the 8 characters of a move have come or the player closes, at most
+                    // 1024 bytes, so a reply split across packets is read whole.
+                    int bytes = 0;
+                    for (int n = 1; bytes < 8 && n > 0; bytes += n)
+                        n = stream.Read(data1, bytes, data1.Length - bytes);
+                    byte[] inStream = new byte[bytes];
+                    Array.Copy(data1, 0, inStream, 0, bytes);
+                    String returndata = Encoding.ASCII.GetString(inStream);
 
-                rcvmsg = Encoding.ASCII.GetString(inStream);
-                UnityEngine.Debug.Log("client message received as: " + returndata);
+                    rcvmsg = Encoding.ASCII.GetString(inStream);
+                    UnityEngine.Debug.Log("client message received as: " + returndata);
 
-                // rcvmsg is set before rcv, so once the coroutine sees rcv it can read the
-                // message.
-                rcv = true;
-                turn = 0;
-                stream.Close();
-                client.Close();
+                    // rcvmsg is set before rcv, so once the coroutine sees rcv it can read the
+                    // message.
+                    rcv = true;
+                    turn = 0;
+                    stream.Close();
+                }
+                finally
+                {
+                    client.Close();
+                }
             }
             else if (turn == 2)
             {
                 UnityEngine.Debug.Log("hi");
                 TcpClient client = Connect(8053);
-                string m = GoManager.Instance.MapInfo;
-                m += prev_stone;
-                UnityEngine.Debug.Log(m);
-                byte[] data = System.Text.Encoding.ASCII.GetBytes(m);
+                try
+                {
+                    string m = GoManager.Instance.MapInfo;
+                    m += prev_stone;
+                    UnityEngine.Debug.Log(m);
+                    byte[] data = System.Text.Encoding.ASCII.GetBytes(m);
 
-                NetworkStream stream = client.GetStream();
+                    NetworkStream stream = client.GetStream();
 
-                stream.Write(data, 0, data.Length);
+                    stream.Write(data, 0, data.Length);
 
-                byte[] data1 = new byte[1024];
-                int bytes = stream.Read(data1, 0, data1.Length);
-                byte[] inStream = new byte[bytes];
-                Array.Copy(data1, 0, inStream, 0, bytes);
-                String returndata = Encoding.ASCII.GetString(inStream);
+                    byte[] data1 = new byte[1024];
+                    int bytes = 0;
+                    for (int n = 1; bytes < 8 && n > 0; bytes += n)
+                        n = stream.Read(data1, bytes, data1.Length - bytes);
+                    byte[] inStream = new byte[bytes];
+                    Array.Copy(data1, 0, inStream, 0, bytes);
+                    String returndata = Encoding.ASCII.GetString(inStream);
 
-                rcvmsg = Encoding.ASCII.GetString(inStream);
-                UnityEngine.Debug.Log("client message received as: " + returndata);
+                    rcvmsg = Encoding.ASCII.GetString(inStream);
+                    UnityEngine.Debug.Log("client message received as: " + returndata);
 
-                rcv = true;
-                turn = 0;
-                stream.Close();
-                client.Close();
+                    rcv = true;
+                    turn = 0;
+                    stream.Close();
+                }
+                finally
+                {
+                    client.Close();
+                }
             }
         }
     }

@@ -1,6 +1,7 @@
 // A plain stand-in for the Unity engine, not the engine itself: only what the project's files call,
-// and the engine's part of running scripts (Awake, Start, FixedUpdate every 0.02 s, coroutines, keys,
-// scene loads). Text takes the renderer's place: Debug.Log, "NAME shown" and "OBJECT: SPRITE" lines.
+// and the engine's part of running scripts (Awake, Start, FixedUpdate and Update every 0.02 s,
+// coroutines, keys, scene loads). Text takes the renderer's place: Debug.Log, "NAME shown" and
+// "OBJECT: SPRITE" lines.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -247,6 +248,7 @@ namespace UnityEngine
                 if (started.Add(behaviour))
                     Call(behaviour, "Start");
                 Call(behaviour, "FixedUpdate");
+                Call(behaviour, "Update");
             }
             double now = clock.Elapsed.TotalSeconds;
             foreach (KeyValuePair<IEnumerator, double> routine in new List<KeyValuePair<IEnumerator, double>>(routines))
