@@ -259,6 +259,18 @@ public class SixGoServer : MonoBehaviour
     }
 
     /// <summary>
+    /// Reads until the 8 characters of a move have come or the player closes, at most the buffer's
+    /// 1024 bytes, so a reply split across packets is read whole. Returns the count read.
+    /// </summary>
+    int ReadReply(NetworkStream stream, byte[] buffer)
+    {
+        int bytes = 0;
+        for (int n = 1; bytes < 8 && n > 0; bytes += n)
+            n = stream.Read(buffer, bytes, buffer.Length - bytes);
+        return bytes;
+    }
+
+    /// <summary>
     /// Background thread that connects to white on port 8052 and black on port 8053, sends the
     /// board and last move, and waits for the reply.
     /// </summary>
@@ -286,11 +298,7 @@ public class SixGoServer : MonoBehaviour
                     stream.Write(data, 0, data.Length);
 
                     byte[] data1 = new byte[1024];
-                    // Reads until the 8 characters of a move have come or the player closes, at most
-                    // 1024 bytes, so a reply split across packets is read whole.
-                    int bytes = 0;
-                    for (int n = 1; bytes < 8 && n > 0; bytes += n)
-                        n = stream.Read(data1, bytes, data1.Length - bytes);
+                    int bytes = ReadReply(stream, data1);
                     byte[] inStream = new byte[bytes];
                     Array.Copy(data1, 0, inStream, 0, bytes);
                     String returndata = Encoding.ASCII.GetString(inStream);
@@ -325,9 +333,7 @@ public class SixGoServer : MonoBehaviour
                     stream.Write(data, 0, data.Length);
 
                     byte[] data1 = new byte[1024];
-                    int bytes = 0;
-                    for (int n = 1; bytes < 8 && n > 0; bytes += n)
-                        n = stream.Read(data1, bytes, data1.Length - bytes);
+                    int bytes = ReadReply(stream, data1);
                     byte[] inStream = new byte[bytes];
                     Array.Copy(data1, 0, inStream, 0, bytes);
                     String returndata = Encoding.ASCII.GetString(inStream);
