@@ -192,11 +192,11 @@ public class SixGoServer : MonoBehaviour
                 // Only an accepted move becomes the last move sent to the next player.
                 if (pp==0 && flag)
                 {
-                    prev_stone = string.Copy(rcvmsg);
+                    prev_stone = rcvmsg;
                 }
                 if (pp==1 && flag)
                 {
-                    prev_stone = string.Copy(rcvmsg);
+                    prev_stone = rcvmsg;
                     // Setting pp to -1 makes the for-increment bring it back to 0, so white moves
                     // again after black.
                     pp = -1;
@@ -299,12 +299,8 @@ public class SixGoServer : MonoBehaviour
 
                     byte[] data1 = new byte[1024];
                     int bytes = ReadReply(stream, data1);
-                    byte[] inStream = new byte[bytes];
-                    Array.Copy(data1, 0, inStream, 0, bytes);
-                    String returndata = Encoding.ASCII.GetString(inStream);
-
-                    rcvmsg = Encoding.ASCII.GetString(inStream);
-                    UnityEngine.Debug.Log("client message received as: " + returndata);
+                    rcvmsg = Encoding.ASCII.GetString(data1, 0, bytes);
+                    UnityEngine.Debug.Log("client message received as: " + rcvmsg);
 
                     // rcvmsg is set before rcv, so once the coroutine sees rcv it can read the
                     // message.
@@ -334,12 +330,8 @@ public class SixGoServer : MonoBehaviour
 
                     byte[] data1 = new byte[1024];
                     int bytes = ReadReply(stream, data1);
-                    byte[] inStream = new byte[bytes];
-                    Array.Copy(data1, 0, inStream, 0, bytes);
-                    String returndata = Encoding.ASCII.GetString(inStream);
-
-                    rcvmsg = Encoding.ASCII.GetString(inStream);
-                    UnityEngine.Debug.Log("client message received as: " + returndata);
+                    rcvmsg = Encoding.ASCII.GetString(data1, 0, bytes);
+                    UnityEngine.Debug.Log("client message received as: " + rcvmsg);
 
                     rcv = true;
                     turn = 0;
