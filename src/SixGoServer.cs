@@ -20,10 +20,10 @@ public class SixGoServer : MonoBehaviour
     private Process _whiteprocess;
     private Process _blackprocess;
 
-    bool flag = false;
+    bool accepted = false;
     bool start=false;
     private TcpListener tcpListener;
-    private Thread tcpListenerThread;
+    private Thread commThread;
     private TcpClient connectedTcpClient;
 
     /// <summary>
@@ -69,7 +69,7 @@ public class SixGoServer : MonoBehaviour
                 break;
             // Clears the previous turn's reply so the timeout check below cannot see a stale
             // message.
-            flag = false;
+            accepted = false;
             rcv = false;
             rcvmsg = null;
             if (pp%2==0)
@@ -138,7 +138,7 @@ public class SixGoServer : MonoBehaviour
                 {
 
                 }
-                tcpListenerThread.Abort();
+                commThread.Abort();
                 UIMANAGER.GetComponent<UIManager>().IsTimeOut = true;
                 // Checks whose move it was from the count of placed stones. For example, a count
                 // of 4 gives 4/2=2, which is even, so Black is declared the winner.
@@ -153,15 +153,15 @@ public class SixGoServer : MonoBehaviour
             {
                 GoManager.Instance.InPutIndex = rcvmsg;
                 UnityEngine.Debug.Log(rcvmsg.Length);
-                // The reply is handed to GoManager as the move input, and flag is set only when
-                // ErrorCheck accepts it.
+                // The reply is handed to GoManager as the move input, and accepted is set only
+                // when ErrorCheck accepts it.
                 if (!GoManager.Instance.ErrorCheck())
                 {
-                    flag = true;
+                    accepted = true;
                 }
             // A rejected move ends the game as a timeout does, showing the reason GoManager set,
             // and the side to move loses.
-            if (!flag&&rcvmsg!=null)
+            if (!accepted&&rcvmsg!=null)
             {
                     try
                     {
@@ -180,7 +180,7 @@ public class SixGoServer : MonoBehaviour
                     {
 
                     }
-                    tcpListenerThread.Abort();
+                    commThread.Abort();
                     if (GoManager.Instance.PutStoneList.Count / 2 % 2 == 0)
                         UIMANAGER.GetComponent<UIManager>().BlackWin = true;
                     else
@@ -190,11 +190,11 @@ public class SixGoServer : MonoBehaviour
 
                 }
                 // Only an accepted move becomes the last move sent to the next player.
-                if (pp==0 && flag)
+                if (pp==0 && accepted)
                 {
                     prev_stone = rcvmsg;
                 }
-                if (pp==1 && flag)
+                if (pp==1 && accepted)
                 {
                     prev_stone = rcvmsg;
                     // Setting pp to -1 makes the for-increment bring it back to 0, so white moves
@@ -212,9 +212,9 @@ public class SixGoServer : MonoBehaviour
         {
             UIMANAGER.GetComponent<UIManager>().StartMark.SetActive(false);
             start = true;
-            tcpListenerThread = new Thread(new ThreadStart(CommThread));
-            tcpListenerThread.IsBackground = true;
-            tcpListenerThread.Start();
+            commThread = new Thread(new ThreadStart(CommThread));
+            commThread.IsBackground = true;
+            commThread.Start();
             StartCoroutine(TurnLoop());
             GoManager.Instance.ProcessStart = true;
         }
@@ -297,9 +297,9 @@ public class SixGoServer : MonoBehaviour
 
                     stream.Write(data, 0, data.Length);
 
-                    byte[] data1 = new byte[1024];
-                    int bytes = ReadReply(stream, data1);
-                    rcvmsg = Encoding.ASCII.GetString(data1, 0, bytes);
+                    byte[] buffer = new byte[1024];
+                    int bytes = ReadReply(stream, buffer);
+                    rcvmsg = Encoding.ASCII.GetString(buffer, 0, bytes);
                     UnityEngine.Debug.Log("client message received as: " + rcvmsg);
 
                     // rcvmsg is set before rcv, so once the coroutine sees rcv it can read the
@@ -328,9 +328,9 @@ public class SixGoServer : MonoBehaviour
 
                     stream.Write(data, 0, data.Length);
 
-                    byte[] data1 = new byte[1024];
-                    int bytes = ReadReply(stream, data1);
-                    rcvmsg = Encoding.ASCII.GetString(data1, 0, bytes);
+                    byte[] buffer = new byte[1024];
+                    int bytes = ReadReply(stream, buffer);
+                    rcvmsg = Encoding.ASCII.GetString(buffer, 0, bytes);
                     UnityEngine.Debug.Log("client message received as: " + rcvmsg);
 
                     rcv = true;

@@ -174,9 +174,9 @@ public class UIManager : MonoBehaviour
             {
                 SpriteRenderer[] sprites = this.gameObject.GetComponentsInChildren<SpriteRenderer>();
      
-                foreach (SpriteRenderer s2 in sprites)
+                foreach (SpriteRenderer sprite in sprites)
                 {
-                    s2.color = Color.Lerp(s2.color, new Color(s2.color.r, s2.color.g, s2.color.b, 0), 0.02f);
+                    sprite.color = Color.Lerp(sprite.color, new Color(sprite.color.r, sprite.color.g, sprite.color.b, 0), 0.02f);
                 }
             }
         }
